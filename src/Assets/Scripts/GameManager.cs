@@ -1053,7 +1053,7 @@ public class GameManager : MonoBehaviour
     {
         float x = UnityEngine.Random.Range(3f, 5f);
         yield return new WaitForSeconds(x);
-        float y = 0f;
+        float y = timeBasedDifficultlyValue();
         float z = UnityEngine.Random.Range(0f, 1f);
         if(y < 30)
         {
