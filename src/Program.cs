@@ -30,11 +30,11 @@ public class Program
     public static void Main()
     {
         Program game = new Program();
-        Console.Write(game.Screen());
+        Console.WriteLine(game.Screen());
         string line;
         while (!game.quit && (line = Console.ReadLine()) != null)
         {
-            Console.Write(game.Run(line));
+            Console.WriteLine(game.Run(line));
         }
     }
 
