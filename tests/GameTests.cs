@@ -219,10 +219,12 @@ public class GameTests
         screen = Play("exit", "press 1", "wait 0.1");
         Assert.Matches(@"consumableText1: Item 1\n(30\.0|29\.\d)s", screen);
         Assert.Contains("attackText: Attack: 1.5", screen);
-        screen = Play("wait 30");
+        screen = Play("wait 10", "press 1", "wait 20");
         Assert.Contains("consumableText1: Item 1\n", screen);
         Assert.DoesNotContain("consumableImage1", screen);
         Assert.Contains("attackText: Attack: 1\n", screen);
+        Buy("Item Shop", "Potion of Feriocity I");
+        Assert.Contains("consumableImage1 potion1h", Play("exit", "wait 15"));
     }
 
     [Fact]

@@ -334,7 +334,7 @@ public class GameManager : MonoBehaviour
                 }
                 lastRoutine = StartCoroutine(ResetBoardNotificationText());
             }
-            else if (playerConsumable1 != empty)
+            else if (playerConsumable1 != empty && activePlayerConsumable1 == empty)
             {
                 StartCoroutine(ConsumableExpiration(1, playerConsumable1.duration));
             }
@@ -351,7 +351,7 @@ public class GameManager : MonoBehaviour
                 }
                 lastRoutine = StartCoroutine(ResetBoardNotificationText());
             }
-            else if (playerConsumable2 != empty)
+            else if (playerConsumable2 != empty && activePlayerConsumable2 == empty)
             {
                 StartCoroutine(ConsumableExpiration(2, playerConsumable2.duration));
             }
@@ -368,7 +368,7 @@ public class GameManager : MonoBehaviour
                 }
                 lastRoutine = StartCoroutine(ResetBoardNotificationText());
             }
-            else if (playerConsumable3 != empty)
+            else if (playerConsumable3 != empty && activePlayerConsumable3 == empty)
             {
                 StartCoroutine(ConsumableExpiration(3, playerConsumable3.duration));
             }
