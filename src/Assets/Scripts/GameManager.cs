@@ -267,7 +267,7 @@ public class GameManager : MonoBehaviour
     private float playerConsumableRemainingDuration3;
     private float time;
     private float angle;
-    private float total;
+    private float totalDistanceHealing;
     private float angularSpeed = 30f;
     private Item shopItem1;
     private Item shopItem2;
@@ -687,12 +687,12 @@ public class GameManager : MonoBehaviour
             }
         }
         bomb.GetComponent<Transform>().position = Quaternion.AngleAxis(angle * -2, Vector3.forward) * Vector3.up * 1;
-        float consumableBleedMultiplier = activePlayerConsumable1.adventureMultiplier + activePlayerConsumable2.adventureMultiplier + activePlayerConsumable3.adventureMultiplier;
-        if (consumableBleedMultiplier > 0)
+        float consumableAdventureMultiplier = activePlayerConsumable1.adventureMultiplier + activePlayerConsumable2.adventureMultiplier + activePlayerConsumable3.adventureMultiplier;
+        if (consumableAdventureMultiplier > 0)
         {
-            float distanceHealing = ball.GetComponent<Rigidbody2D>().velocity.magnitude * consumableBleedMultiplier / 200f;
+            float distanceHealing = ball.GetComponent<Rigidbody2D>().velocity.magnitude * consumableAdventureMultiplier / 200f;
             distanceHealing *= playerHealingMultiplier * playerWeapon.healingMultiplier * playerArmor.healingMultiplier * playerMisc.healingMultiplier * activePlayerConsumable1.healingMultiplier * activePlayerConsumable2.healingMultiplier * activePlayerConsumable3.healingMultiplier;
-            total += distanceHealing;
+            totalDistanceHealing += distanceHealing;
             UpdateHealing();
             if(Time.timeScale != 0f)
             {
