@@ -1149,7 +1149,7 @@ public class GameManager : MonoBehaviour
         }
         attackText.GetComponent<TMP_Text>().text = "Attack: " + playerDamage.ToString();
         defenseText.GetComponent<TMP_Text>().text = "Defense: " + playerDefense.ToString();
-        attackSpeedText.GetComponent<TMP_Text>().text = "Attack Speed: " + (playerAttackSpeed / 128f).ToString("#");
+        attackSpeedText.GetComponent<TMP_Text>().text = "Attack Speed: " + (playerAttackSpeed / playerAttackSpeedBase).ToString("#");
         moneyText.GetComponent<TMP_Text>().text = "Money: " + money.ToString("0") + "g";
         expText.GetComponent<TMP_Text>().text = "EXP: " + experience.ToString() + "/" + experienceForNextLevel.ToString();
         multiplierText.GetComponent<TMP_Text>().text = "Multiplier: " + multiMultiplier.ToString();
